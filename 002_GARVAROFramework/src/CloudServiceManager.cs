@@ -147,7 +147,7 @@ namespace GARVARO.Framework
             if (certificate != null)
             {
                 // Create a new channel for making requests.
-                var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", certificate);
+                var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", certificate);
                 try
                 {
                     string operationTrackingId = null;
@@ -238,7 +238,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("List hosted services");
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             HostedServiceList services = null;
             try
             {
@@ -274,7 +274,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("Get hosted service named " + serviceName);
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             HostedService service = null;
             try
             {
@@ -304,7 +304,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("Get hosted service list");
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             HostedServiceList services = null;
             try
             {
@@ -429,7 +429,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("Get hosted service details for " + serviceName);
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             HostedService service = null;
             try
             {
@@ -462,7 +462,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("Delete hosted service " + serviceName);
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             var service = GetHostedService(serviceName);
 
             try
@@ -495,7 +495,7 @@ namespace GARVARO.Framework
         {
             // One channel is reused for every service, with a new OperationContextScope opened for
             // each service.
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             var services = GetHostedServicesByLabel(serviceLabel);
             // GetHostedServicesByLabel returns null when no services could be listed, and then
             // nothing is deleted.
@@ -555,7 +555,7 @@ namespace GARVARO.Framework
 
         public static List<string> DeleteDeployments(HostedService hostedService)
         {
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             var returnOperations = new List<string>();
             // A service without deployments yields an empty list, so the caller has nothing to
             // wait on.
@@ -612,7 +612,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("Stop deployment " + deploymentName);
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             // Stays null when the call failed or gave no response, and callers then do not wait.
             string trackingId = null;
             using (new OperationContextScope((IContextChannel)channel))
@@ -638,7 +638,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("List locations");
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             LocationList locations = null;
             try
             {
@@ -666,7 +666,7 @@ namespace GARVARO.Framework
 
         public static Operation GetOperationStatus(string operationId)
         {
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             Operation status = null;
             try
             {
@@ -688,7 +688,7 @@ namespace GARVARO.Framework
             // Make sure the old one is dead before starting a new one
             DeleteHostedServiceByLabel(input.Label);
 
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             var context = new OperationContext(
                 "Create hosted service in " + input.Location + " labeled " + input.Label);
             ManagementContext.AddOperationContext(context);
@@ -768,7 +768,7 @@ namespace GARVARO.Framework
 
         public static void AddCertificateToService(CertificateFile input, string serviceName)
         {
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             // The management certificate itself is exported as PFX with the configured password,
             // whatever certificate the caller put into input.
             byte[] data = ManagementContext.certificate.Export(X509ContentType.Pfx, ManagementContext.CertificatePrivateKeyPassword);
@@ -804,7 +804,7 @@ namespace GARVARO.Framework
         {
             var context = new OperationContext("Create " + deploymentSlot + " deployment for " + input.Label);
             ManagementContext.AddOperationContext(context);
-            var channel = ServiceManagementHelper.CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
+            var channel = CreateServiceManagementChannel("WindowsAzureEndPoint", ManagementContext.certificate);
             // Label and Configuration on the caller's input are replaced with their Base64 forms,
             // so reusing the same input object encodes them a second time.
             input.Label = ServiceManagementHelper.EncodeToBase64String(input.Label);

@@ -4,6 +4,7 @@ using System.Net;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Samples.WindowsAzure.ServiceManagement;
+using GARVARO.Data;
 
 namespace GARVARO.Framework
 {

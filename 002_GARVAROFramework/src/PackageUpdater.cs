@@ -33,6 +33,7 @@ namespace GARVARO.Framework
             uZip.BeginUpdate();
             uZip.Add(csdefFile);
             uZip.CommitUpdate();
+            uZip.Close();
 
             // Put the updated package back into the original cspkg file
             ZipFile uOriginal = new ZipFile(packageFile);
@@ -41,6 +42,7 @@ namespace GARVARO.Framework
             // entry.
             uOriginal.Add(sdPackageFile, Path.GetFileName(sdPackageFile));
             uOriginal.CommitUpdate();
+            uOriginal.Close();
         }
 
         /// <summary>
