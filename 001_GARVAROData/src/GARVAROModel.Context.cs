@@ -7,6 +7,16 @@ namespace GARVARO.Data
     public class GARVAROModelContainer : ObjectContext
     {
         /// <summary>
+        /// Mono's System.Data.Entity lacks the schema resources that reading the model needs, and
+        /// asks for them; EntityFramework.dll carries them under the same names.
+        /// </summary>
+        static GARVAROModelContainer()
+        {
+            System.AppDomain.CurrentDomain.ResourceResolve += (sender, args) =>
+                args.Name.StartsWith("System.Data.Resources.") ? System.Reflection.Assembly.Load("EntityFramework") : null;
+        }
+
+        /// <summary>
         /// Reads the connection string named GARVAROModelContainer from the application
         /// configuration.
         /// </summary>

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using GARVARO.Framework;
+using GARVARO.Management;
+using Microsoft.Samples.WindowsAzure.ServiceManagement;
+using Xunit;
+
+namespace GARVARO.Tests
+{
+    public class FrameworkTests
+    {
+        private static readonly string[] Locations = { "East Asia", "Southeast Asia" };
+
+        public FrameworkTests()
+        {
+            Stage.Ready();
+        }
+
+        [Fact]
+        public void PackagesAreBuiltPerVMSize()
+        {
+            Program.BuildPackages();
+
+            string package = Path.Combine(ManagementContext.ExecutionAssemblyLocation + "\\" + ManagementContext.PackageFileFolder, "PiCalculatorSmall.cspkg");
+            string folder = Path.Combine(Path.GetTempPath(), Stage.UniqueName("package"));
+            string inner = PackageUpdater.UnzipFileToFolder(package, folder, "SDPackage_");
+            string csdef = File.ReadAllText(PackageUpdater.UnzipFileToFolder(inner, folder, "ServiceDefinition.build.csdef"));
+            Assert.Contains("vmsize=\"Small\"", csdef);
+            Assert.NotEqual(string.Empty, PackageUpdater.UnzipFileToFolder(inner, folder, "GARVARO.Workers.PiCalculator.dll"));
+            Assert.Equal(string.Empty, PackageUpdater.UnzipFileToFolder(package + ".missing", folder, "SDPackage_"));
+
+            Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", PackageUpdater.CalculateSHA1("abc", Encoding.UTF8));
+        }
+
+        [Fact]
+        public void TopologyIsSetUpThenDeployedPerLocation()
+        {
+            Program.BuildPackages();
+            var setup = new SetupCloudTopologyAction();
+            setup.Locations.AddRange(Locations.Select(name => new Location { Name = name }));
+            var deploy = new DeployCalculationServicesAction { VmSize = VMSizes.Medium, DeploymentSlot = DeploymentSlots.Staging, NoInstances = 3 };
+
+            string[] services = { "garvaroeastasia", "garvarosoutheastasia" };
+            string[] queues = { "registration", "notification", "report", services[0], services[1] };
+            foreach (string queue in queues)
+                CloudServiceManager.DeleteQueue(queue);
+
+            using (Stage.Poller())
+            {
+                setup.Execute();
+                foreach (string queue in queues)
+                    Assert.Empty(CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>(queue));
+                var packages = CloudServiceManager.GetBlobs(ManagementContext.PackageContainerName).Select(b => b.Uri.Segments.Last());
+                Assert.Equal(Enum.GetNames(typeof(VMSizes)).Select(size => "PiCalculator" + size + ".cspkg").OrderBy(n => n), packages.OrderBy(n => n));
+                foreach (string service in services)
+                {
+                    Assert.Equal(Array.IndexOf(services, service), Array.IndexOf(Locations, CloudServiceManager.GetHostedServiceWithDetails(service).HostedServiceProperties.Location));
+                    Assert.Equal(HttpStatusCode.Accepted, ManagementContext.Operations.Last(o => o.OperationDescription == "Add certificate to " + service).HttpStatusCode);
+                    deploy.HostedServices.Add(CloudServiceManager.GetHostedService(service));
+                }
+
+                deploy.Execute();
+            }
+
+            foreach (var service in deploy.HostedServices)
+            {
+                var deployment = Assert.Single(CloudServiceManager.GetHostedServiceWithDetails(service.ServiceName).Deployments);
+                Assert.Equal("staging", deployment.DeploymentSlot);
+                Assert.Equal("PiCalculatorMedium.cspkg", ServiceManagementHelper.DecodeFromBase64String(deployment.Label));
+                string configuration = ServiceManagementHelper.DecodeFromBase64String(deployment.Configuration);
+                Assert.Contains("<Instances count=\"3\" />", configuration);
+                Assert.Contains("<Setting name=\"HostedServiceTag\" value=\"" + service.ServiceName + "\" />", configuration);
+            }
+        }
+
+        [Fact]
+        public void TheStatusPollerMarksEndedOperationsCompleted()
+        {
+            CloudServiceManager.GetLocations();
+            var operation = ManagementContext.Operations.Last();
+            OperationContext updated = null;
+            ManagementContext.OperationUpdated += context => updated = context;
+            Assert.False(operation.Completed);
+
+            Program.PollOperations();
+
+            Assert.True(operation.Completed);
+            Assert.Equal("Succeeded", operation.Status);
+            Assert.Same(operation, updated);
+        }
+
+        [Fact]
+        public void MessagesRoundTripAsXml()
+        {
+            var task = new CalculatePiTaskMessage { TaskId = "t", NoMillionDigits = 2, RepeatCount = 3, RepeatInterval = 4, StorageBlobEndPointUrl = "http://b/" };
+            var copy = MessageSerializer.DeserializeMessage<CalculatePiTaskMessage>(MessageSerializer.Serialize(task));
+            Assert.Equal(new object[] { "t", 2, 3, 4, "http://b/" }, new object[] { copy.TaskId, copy.NoMillionDigits, copy.RepeatCount, copy.RepeatInterval, copy.StorageBlobEndPointUrl });
+            Assert.Equal(8, MessageSerializer.DeserializeMessage<WorkerRegistrationMessage>(MessageSerializer.Serialize(new WorkerRegistrationMessage { ProcessorCount = 8 })).ProcessorCount);
+            Assert.Equal("Failure", MessageSerializer.DeserializeMessage<WorkerNotificationMessage>(MessageSerializer.Serialize(new WorkerNotificationMessage { Type = "Failure" })).Type);
+            Assert.Equal(42, MessageSerializer.DeserializeMessage<WorkerTaskReportMessage>(MessageSerializer.Serialize(new WorkerTaskReportMessage { OutputSize = 42 })).OutputSize);
+            Assert.ThrowsAny<InvalidOperationException>(() => MessageSerializer.DeserializeMessage<CalculatePiTaskMessage>(MessageSerializer.Serialize(new WorkerTaskReportMessage())));
+        }
+
+        [Fact]
+        public void ASilentProcessIsWaitedFor()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Stage.UniqueName("process"));
+            ProcessStarter.RunSilentProcess("/bin/sh", "-c \"sleep 1; touch " + file + "\"");
+            Assert.True(File.Exists(file));
+        }
+    }
+}
