@@ -38,8 +38,6 @@ namespace Microsoft.WindowsAzure
 
         public static CloudStorageAccount FromConfigurationSetting(string settingName)
         {
-            if (publisher == null)
-                throw new InvalidOperationException("SetConfigurationSettingPublisher needs to be called before FromConfigurationSetting can be used.");
             string connectionString = null;
             publisher(settingName, value => connectionString = value);
             return new CloudStorageAccount(Storage.CloudStorageAccount.Parse(connectionString));

@@ -61,7 +61,11 @@ namespace GARVARO.Tests
             EmptyQueues(queue, "registration", "notification", "report");
             var task = Task(2, ManagementContext.AccessKey);
             var wrongKey = Task(1, Convert.ToBase64String(new byte[64]));
+            var badTaskId = Task(1, ManagementContext.AccessKey);
+            badTaskId.TaskId = "not/a/file/name";
             CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(new WorkerNotificationMessage { TaskId = "not a task" }));
+            // Taken off the queue before it fails, so deleting it again finds no message: Run goes on.
+            CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(badTaskId));
             CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(task));
             CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(wrongKey));
 
@@ -79,7 +83,7 @@ namespace GARVARO.Tests
             }) { IsBackground = true }.Start();
 
             List<WorkerTaskReportMessage> reports = null;
-            for (var wait = 0; wait < 120 && (reports = CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>("report")).Count < 3; wait++)
+            for (var wait = 0; wait < 150 && (reports = CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>("report")).Count < 3; wait++)
                 Thread.Sleep(1000);
 
             Assert.Equal(new[] { task.TaskId, task.TaskId, wrongKey.TaskId }, reports.Select(r => r.TaskId));
