@@ -89,6 +89,23 @@ namespace Microsoft.WindowsAzure.StorageClient
         {
             Call(() => { call(); return true; });
         }
+
+        /// <summary>
+        /// Runs a delete. Under Mono a DELETE that the service carried out is now and then reported
+        /// as a transport error and sent again, and the second try finds nothing: the first did it.
+        /// </summary>
+        internal static void Delete(Action<Storage.OperationContext> delete)
+        {
+            var context = new Storage.OperationContext();
+            try
+            {
+                Call(() => delete(context));
+            }
+            catch (StorageClientException e) when (context.RequestResults.Count > 1
+                && ((Storage.StorageException)e.InnerException).RequestInformation.HttpStatusCode == 404)
+            {
+            }
+        }
     }
 
     public class CloudQueueClient
@@ -137,7 +154,7 @@ namespace Microsoft.WindowsAzure.StorageClient
 
         public void Delete()
         {
-            StorageClientException.Call(() => inner.Delete());
+            StorageClientException.Delete(context => inner.Delete(null, context));
         }
 
         public void AddMessage(CloudQueueMessage message)
@@ -165,7 +182,7 @@ namespace Microsoft.WindowsAzure.StorageClient
 
         public void DeleteMessage(CloudQueueMessage message)
         {
-            StorageClientException.Call(() => inner.DeleteMessage(message.Inner));
+            StorageClientException.Delete(context => inner.DeleteMessage(message.Inner, null, context));
         }
     }
 
