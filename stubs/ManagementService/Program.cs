@@ -64,6 +64,8 @@ namespace ManagementService
             object body = null;
             try
             {
+                if (request.Headers[ServiceManagementHelper.VersionHeaderName] == null)
+                    throw new ErrorAnswer(HttpStatusCode.BadRequest, "MissingOrIncorrectVersionHeader", "The versioning header is not specified or was specified incorrectly.");
                 var status = HttpStatusCode.OK;
                 body = Route(request, request.Url.AbsolutePath.Trim('/').Split('/').Skip(1).ToArray(), ref status);
                 response.StatusCode = (int)status;
