@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using GARVARO.Framework;
 using GARVARO.Management;
 using Microsoft.Samples.WindowsAzure.ServiceManagement;
@@ -74,6 +76,32 @@ namespace GARVARO.Tests
                 Assert.Contains("<Instances count=\"3\" />", configuration);
                 Assert.Contains("<Setting name=\"HostedServiceTag\" value=\"" + service.ServiceName + "\" />", configuration);
             }
+        }
+
+        [Fact]
+        public async Task TheScenarioReturnsOnceEachRepeatOfItsTaskHasReported()
+        {
+            Stage.Worker();
+            // Details listed by another test in the last thirty seconds would not hold the new service.
+            ManagementContext.HostedServicesLastRefresh = DateTime.MinValue;
+            using (Stage.Poller())
+            {
+                // North Europe's service queue is the one that the tests' worker reads. A repeat of three million
+                // digits takes longer than the run's two seconds between looks at the reports, so a run that
+                // stopped waiting early is seen with fewer of them.
+                var run = Task.Run(() => Program.RunScenario(VMSizes.Small, DeploymentSlots.Production, 1, 3, 2, new List<string> { "North Europe" }));
+                Assert.Same(run, await Task.WhenAny(run, Task.Delay(TimeSpan.FromMinutes(3))));
+                await run;
+            }
+
+            var reports = CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>(ManagementContext.ReportQueueName);
+            Assert.Equal(2, reports.Count);
+            string taskId = reports[0].TaskId;
+            Assert.All(reports, r => Assert.Equal(new object[] { taskId, 3000000L, ManagementContext.StorageAccountName, ManagementContext.OutputContainerName },
+                new object[] { r.TaskId, r.OutputSize, r.StorageAccountName, r.BlobContainerName }));
+            var blobs = CloudServiceManager.GetBlobs(ManagementContext.OutputContainerName).Select(b => b.Uri.Segments.Last()).ToList();
+            Assert.Contains(taskId + "_0", blobs);
+            Assert.Contains(taskId + "_1", blobs);
         }
 
         [Fact]

@@ -1,18 +1,25 @@
 using System;
+using System.IO;
 using System.Threading;
 using GARVARO.Framework;
 using GARVARO.Management;
+using GARVARO.Workers.PiCalculator;
+using Microsoft.WindowsAzure.ServiceRuntime;
 
 namespace GARVARO.Tests
 {
     /// <summary>
-    /// Sets ManagementContext up once, as the management start does, from this assembly's config.
+    /// Sets ManagementContext up once, as the management start does, from this assembly's config, and
+    /// prepares the worker's environment with the stand-in role host from the tests' own configuration.
     /// </summary>
     public static class Stage
     {
+        private static bool workerStarted;
+
         static Stage()
         {
             Program.Configure();
+            RoleHost.Program.Prepare(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceConfiguration.Tests.cscfg"));
         }
 
         public static void Ready()
@@ -22,6 +29,33 @@ namespace GARVARO.Tests
         public static string UniqueName(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
+        }
+
+        /// <summary>
+        /// The tests' one worker: on the first call its queue is emptied and the role is started, then it
+        /// runs beside the tests to the end of the process, so that no second role polls that queue.
+        /// </summary>
+        public static void Worker()
+        {
+            if (workerStarted)
+                return;
+            workerStarted = true;
+            string queue = RoleEnvironment.GetConfigurationSettingValue("HostedServiceTag");
+            CloudServiceManager.DeleteQueue(queue);
+            CloudServiceManager.SetupQueue(queue);
+
+            var role = new WorkerRole();
+            role.OnStart();
+            new Thread(() =>
+            {
+                try
+                {
+                    role.Run();
+                }
+                catch
+                {
+                }
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>

@@ -18,7 +18,6 @@ namespace GARVARO.Tests
         public WorkerTests()
         {
             Stage.Ready();
-            RoleHost.Program.Prepare(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceConfiguration.cscfg"));
         }
 
         private static void EmptyQueues(params string[] queues)
@@ -58,7 +57,8 @@ namespace GARVARO.Tests
         public void RunCalculatesEachRepeatOfATaskAndReportsIt()
         {
             string queue = RoleEnvironment.GetConfigurationSettingValue("HostedServiceTag");
-            EmptyQueues(queue, "registration", "notification", "report");
+            Stage.Worker();
+            EmptyQueues("registration", "notification", "report");
             var task = Task(2, ManagementContext.AccessKey);
             var wrongKey = Task(1, Convert.ToBase64String(new byte[64]));
             var badTaskId = Task(1, ManagementContext.AccessKey);
@@ -68,19 +68,6 @@ namespace GARVARO.Tests
             CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(badTaskId));
             CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(task));
             CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(wrongKey));
-
-            var role = new WorkerRole();
-            role.OnStart();
-            new Thread(() =>
-            {
-                try
-                {
-                    role.Run();
-                }
-                catch
-                {
-                }
-            }) { IsBackground = true }.Start();
 
             List<WorkerTaskReportMessage> reports = null;
             for (var wait = 0; wait < 150 && (reports = CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>("report")).Count < 3; wait++)
