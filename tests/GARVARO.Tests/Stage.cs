@@ -39,13 +39,15 @@ namespace GARVARO.Tests
         {
             if (workerStarted)
                 return;
-            workerStarted = true;
             string queue = RoleEnvironment.GetConfigurationSettingValue("HostedServiceTag");
             CloudServiceManager.DeleteQueue(queue);
-            CloudServiceManager.SetupQueue(queue);
+            // As before a deployment, the queues that the worker writes to are there before it starts.
+            foreach (string name in new[] { queue, ManagementContext.RegistrationQueueName, ManagementContext.NotificationQueueName, ManagementContext.ReportQueueName })
+                CloudServiceManager.SetupQueue(name);
 
             var role = new WorkerRole();
             role.OnStart();
+            workerStarted = true;
             new Thread(() =>
             {
                 try
