@@ -87,7 +87,8 @@ namespace GARVARO.Tests
 
             var notifications = CloudServiceManager.GetQueueMessages<WorkerNotificationMessage>("notification");
             Assert.Equal(2, notifications.Count(n => n.TaskId == task.TaskId && n.Type == "Notification"));
-            Assert.DoesNotContain(notifications, n => n.Type == "Failure");
+            // Every worker sends to the one notification queue: only this role's failures count here.
+            Assert.DoesNotContain(notifications, n => n.Type == "Failure" && n.DeploymentId == RoleEnvironment.DeploymentId);
             // The wrong key already fails when the container is made, outside the upload itself.
             Assert.Equal(0, reports[2].OutputTransferDuration);
             Assert.Contains("403", File.ReadAllText(storage + "errormessage.txt"));
