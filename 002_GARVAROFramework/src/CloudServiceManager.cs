@@ -338,7 +338,7 @@ namespace GARVARO.Framework
                 // Labels are only available with details, so this makes one extra service call per
                 // hosted service.
                 var serv = GetHostedServiceWithDetails(service.ServiceName);
-                if (serv.HostedServiceProperties.Label == serviceLabel)
+                if (serv != null && serv.HostedServiceProperties.Label == serviceLabel)
                 {
                     returnList.Add(serv);
                 }
@@ -392,10 +392,13 @@ namespace GARVARO.Framework
             // ManagementContext.HostedServices is returned without any service call.
             if (DateTime.Now.Subtract(ManagementContext.HostedServicesLastRefresh).TotalSeconds > 30)
             {
-                foreach (HostedService hostedService in hostedServices)
+                // A list that could not be fetched counts as empty.
+                foreach (HostedService hostedService in hostedServices ?? new HostedServiceList())
                 {
                     HostedService s = GetHostedServiceWithDetails(hostedService.ServiceName);
-                    returnList.Add(s);
+                    // A service whose details could not be fetched is left out.
+                    if (s != null)
+                        returnList.Add(s);
                     // The refresh time is set inside the loop, so an empty service list never
                     // advances it and is fetched again on every call.
                     ManagementContext.HostedServicesLastRefresh = DateTime.Now;
@@ -453,8 +456,9 @@ namespace GARVARO.Framework
             {
             }
             // The service returns labels Base64-encoded, so the label is decoded here, and callers
-            // such as GetHostedServicesByLabel compare plain text.
-            service.HostedServiceProperties.Label = ServiceManagementHelper.DecodeFromBase64String(service.HostedServiceProperties.Label);
+            // such as GetHostedServicesByLabel compare plain text. A failed call gives null.
+            if (service != null)
+                service.HostedServiceProperties.Label = ServiceManagementHelper.DecodeFromBase64String(service.HostedServiceProperties.Label);
             return service;
         }
 
@@ -759,10 +763,11 @@ namespace GARVARO.Framework
             string roleEntryPointDll, string outputLocation)
         {
             string depDir = ManagementContext.ExecutionAssemblyLocation + "\\Dependencies\\";
-            // The role argument is built as name, binaries folder and entry point DLL joined by ";
-            // ". Only the service definition path is resolved under the Dependencies folder.
-            string parms = Path.Combine(depDir, serviceDefinitionFilePath) + " /role:" + roleName + "; " + roleBinariesFolder +
-                "; " + roleEntryPointDll + " /out:" + outputLocation;
+            // The role argument is built as name, binaries folder and entry point DLL joined by ";",
+            // and each argument is quoted, so paths may hold spaces. Only the service definition path
+            // is resolved under the Dependencies folder.
+            string parms = "\"" + Path.Combine(depDir, serviceDefinitionFilePath) + "\" \"/role:" + roleName + ";" + roleBinariesFolder +
+                ";" + roleEntryPointDll + "\" \"/out:" + outputLocation + "\"";
             ProcessStarter.RunSilentProcess(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "cspack.exe"), parms);
         }
 

@@ -45,19 +45,25 @@ namespace GARVARO.Framework
                 foreach (string trackingId in operationTrackingIds)
                 {
                     ManagementContext.LockOperations();
-                    var operationContexts = from response in ManagementContext.Operations
-                                            where response.TrackingId == trackingId && response.TrackingId != null
-                                            select response;
-
-                    // An id that matches no context, or more than one, is treated as finished, so
-                    // a missing operation never blocks the loop.
-                    if (operationContexts.Count() == 1)
+                    try
                     {
-                        //wait until all operations are completed
-                        if (!operationContexts.Single().Completed)
-                            allOperationsCompleted = true;
+                        var operationContexts = from response in ManagementContext.Operations
+                                                where response.TrackingId == trackingId && response.TrackingId != null
+                                                select response;
+
+                        // An id that matches no context, or more than one, is treated as finished, so
+                        // a missing operation never blocks the loop.
+                        if (operationContexts.Count() == 1)
+                        {
+                            //wait until all operations are completed
+                            if (!operationContexts.Single().Completed)
+                                allOperationsCompleted = true;
+                        }
                     }
-                    ManagementContext.UnLockOperations();
+                    finally
+                    {
+                        ManagementContext.UnLockOperations();
+                    }
                 }
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using Microsoft.Samples.WindowsAzure.ServiceManagement;
 using GARVARO.Data;
 
@@ -37,8 +38,9 @@ namespace GARVARO.Framework
         /// </summary>
         public static void LockOperations()
         {
-            // A plain bool flag, not a monitor; AddOperationContext busy-waits on it, so every
-            // lock must be followed by an unlock.
+            // Takes a read lock on the list, which AddOperationContext waits on, so every lock must
+            // be followed by an unlock on the same thread. Readers don't wait on each other.
+            OperationsLock.EnterReadLock();
             LockOperationList = true;
         }
 
@@ -48,6 +50,7 @@ namespace GARVARO.Framework
         public static void UnLockOperations()
         {
             LockOperationList = false;
+            OperationsLock.ExitReadLock();
         }
 
         public static bool Online
@@ -73,9 +76,10 @@ namespace GARVARO.Framework
 
         public static void AddOperationContext(OperationContext operationContext)
         {
-            // Spins until the list is unlocked, using CPU for the whole wait.
-            while (LockOperationList) { }
+            // Waits until the list is unlocked.
+            OperationsLock.EnterWriteLock();
             Operations.Add(operationContext);
+            OperationsLock.ExitWriteLock();
             // The handler runs on the thread of the caller that adds the operation.
             if (OperationAdded != null)
                 OperationAdded(operationContext);
@@ -91,7 +95,15 @@ namespace GARVARO.Framework
 
             // First throws if no operation has this OperationId, so the context must have been
             // added before.
-            operationResponse = Operations.Where(o => o.OperationId == operationContext.OperationId).First();
+            OperationsLock.EnterReadLock();
+            try
+            {
+                operationResponse = Operations.Where(o => o.OperationId == operationContext.OperationId).First();
+            }
+            finally
+            {
+                OperationsLock.ExitReadLock();
+            }
             operationResponse.OperationDescription = operationContext.OperationDescription;
             operationResponse.CommunicationExceptionMessage = operationContext.CommunicationExceptionMessage;
             operationResponse.Completed = operationContext.Completed;
@@ -109,6 +121,7 @@ namespace GARVARO.Framework
 
         public static List<OperationContext> Operations = new List<OperationContext>();
         public static bool LockOperationList = false;
+        private static readonly ReaderWriterLockSlim OperationsLock = new ReaderWriterLockSlim();
 
         public static int AccountQuotaHostedServices;
         public static int AccountQuotaCores;

@@ -33,6 +33,10 @@ namespace GARVARO.Tests
             Assert.Contains("vmsize=\"Small\"", csdef);
             Assert.NotEqual(string.Empty, PackageUpdater.UnzipFileToFolder(inner, folder, "GARVARO.Workers.PiCalculator.dll"));
             Assert.Equal(string.Empty, PackageUpdater.UnzipFileToFolder(package + ".missing", folder, "SDPackage_"));
+            string spaced = Path.Combine(folder + " with spaces", "PiCalculator.cspkg");
+            CloudServiceManager.CreateServicePackage("ServiceDefinition.csdef", "GARVARO.Workers.PiCalculator", ManagementContext.PiCalculatorBinariesLocation,
+                "GARVARO.Workers.PiCalculator.dll", spaced);
+            Assert.NotEqual(string.Empty, PackageUpdater.UnzipFileToFolder(spaced, folder, "SDPackage_GARVARO.Workers.PiCalculator"));
 
             Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", PackageUpdater.CalculateSHA1("abc", Encoding.UTF8));
         }
@@ -118,6 +122,16 @@ namespace GARVARO.Tests
             Assert.True(operation.Completed);
             Assert.Equal("Succeeded", operation.Status);
             Assert.Same(operation, updated);
+
+            // Operations are added on one thread while the poller reads the list on another.
+            var adding = Task.Run(() =>
+            {
+                for (var i = 0; i < 20000; i++)
+                    ManagementContext.AddOperationContext(new OperationContext("Added beside the poller"));
+            });
+            for (var started = DateTime.Now; !adding.IsCompleted && DateTime.Now - started < TimeSpan.FromSeconds(30); )
+                Program.PollOperations();
+            Assert.True(adding.Wait(0));
         }
 
         [Fact]

@@ -67,6 +67,7 @@ namespace GARVARO.Tests
             var error = ManagementContext.Operations.Last();
             Assert.Equal(HttpStatusCode.NotFound, error.HttpStatusCode);
             Assert.Equal("The hosted service garvaronosuchservice does not exist.", error.ErrorMessage);
+            Assert.Null(CloudServiceManager.GetHostedServiceWithDetails("garvaronosuchservice"));
         }
 
         [Fact]
