@@ -38,7 +38,7 @@ namespace GARVARO.Workers.PiCalculator
 
                     Trace.WriteLine("Queue" + RoleEnvironment.GetConfigurationSettingValue("HostedServiceTag") + " referenced","Notifications");
 
-                    if (workerQueue == null)
+                    if (!workerQueue.Exists())
                     {
 
                         // WorkerQueue has not been created yet. Wait.
@@ -79,9 +79,11 @@ namespace GARVARO.Workers.PiCalculator
                         ExecuteTask(workerTaskMessage);
                         Trace.WriteLine("Task executed", "Notifications");
                     }
-                    catch
+                    catch (Exception e)
                     {
-                        // Delete the queue message. Just want to eat the messages.
+                        // The failure is reported against the task, or as "unknown" when the message
+                        // could not be read, and the queue message is deleted.
+                        this.ReportFailure(workerTaskMessage == null ? "unknown" : workerTaskMessage.TaskId, e.Message);
                         try
                         {
                             workerQueue.DeleteMessage(queueMessage);
@@ -300,8 +302,9 @@ namespace GARVARO.Workers.PiCalculator
             }
             catch(Exception e)
             {
-                // Errors outside the upload are only written to a file in local storage. Each such
-                // error overwrites the previous message.
+                // Errors outside the upload are reported against the task, as upload errors are, and
+                // written to a file in local storage. Each such error overwrites the previous message.
+                this.ReportFailure(workerTaskMessage.TaskId, e.Message);
                 var tpiOut = RoleEnvironment.GetLocalResource("TPIOutputStorage");
                 string storageMessageOutputFile = tpiOut.RootPath + "errormessage.txt";
                 File.WriteAllText(storageMessageOutputFile, e.Message);
@@ -385,10 +388,12 @@ namespace GARVARO.Workers.PiCalculator
                 StreamReader sr_output = process.StandardOutput;
                 StreamReader sr_error = process.StandardError;
 
-                process.WaitForExit();
-
+                // Both streams are read while the calculator runs, so that it never waits on a full pipe.
+                var errorRead = sr_error.ReadToEndAsync();
                 outputMessage = sr_output.ReadToEnd();
-                errorMessages = sr_error.ReadToEnd();
+                errorMessages = errorRead.Result;
+
+                process.WaitForExit();
             }
             Trace.WriteLine("TPI Executed","Notifications");
 

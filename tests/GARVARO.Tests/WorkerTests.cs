@@ -63,15 +63,29 @@ namespace GARVARO.Tests
             var wrongKey = Task(1, Convert.ToBase64String(new byte[64]));
             var badTaskId = Task(1, ManagementContext.AccessKey);
             badTaskId.TaskId = "not/a/file/name";
-            CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(new WorkerNotificationMessage { TaskId = "not a task" }));
-            // Taken off the queue before it fails, so deleting it again finds no message: Run goes on.
-            CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(badTaskId));
-            CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(task));
-            CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(wrongKey));
-
+            // A calculator that writes more progress than a pipe holds, on both of its streams.
+            string roleRoot = Environment.GetEnvironmentVariable("RoleRoot");
+            string noisyRoot = Directory.CreateDirectory(Path.Combine(roleRoot, "noisy")).FullName;
+            File.WriteAllText(Path.Combine(noisyRoot, "tpi.exe"), "#!/bin/sh\nyes progress | head -c 200000\nyes progress | head -c 200000 >&2\nexec \"" +
+                Path.Combine(roleRoot, "tpi.exe") + "\" \"$@\"\n");
+            ProcessStarter.RunSilentProcess("/bin/chmod", "+x " + Path.Combine(noisyRoot, "tpi.exe"));
             List<WorkerTaskReportMessage> reports = null;
-            for (var wait = 0; wait < 150 && (reports = CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>("report")).Count < 3; wait++)
-                Thread.Sleep(1000);
+            Environment.SetEnvironmentVariable("RoleRoot", noisyRoot);
+            try
+            {
+                CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(new WorkerNotificationMessage { TaskId = "not a task" }));
+                // Taken off the queue before it fails, so deleting it again finds no message: Run goes on.
+                CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(badTaskId));
+                CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(task));
+                CloudServiceManager.SendQueueMessage(queue, MessageSerializer.Serialize(wrongKey));
+
+                for (var wait = 0; wait < 150 && (reports = CloudServiceManager.GetQueueMessages<WorkerTaskReportMessage>("report")).Count < 3; wait++)
+                    Thread.Sleep(1000);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RoleRoot", roleRoot);
+            }
 
             Assert.Equal(new[] { task.TaskId, task.TaskId, wrongKey.TaskId }, reports.Select(r => r.TaskId));
             Assert.All(reports, r => Assert.Equal(1000000, r.OutputSize));
@@ -87,9 +101,12 @@ namespace GARVARO.Tests
 
             var notifications = CloudServiceManager.GetQueueMessages<WorkerNotificationMessage>("notification");
             Assert.Equal(2, notifications.Count(n => n.TaskId == task.TaskId && n.Type == "Notification"));
-            // Every worker sends to the one notification queue: only this role's failures count here.
-            Assert.DoesNotContain(notifications, n => n.Type == "Failure" && n.DeploymentId == RoleEnvironment.DeploymentId);
+            // Every worker sends to the one notification queue: only this role's failures count here. A message
+            // that is not a task fails as "unknown".
+            var failures = notifications.Where(n => n.Type == "Failure" && n.DeploymentId == RoleEnvironment.DeploymentId).ToList();
+            Assert.Equal(new[] { "unknown", badTaskId.TaskId, wrongKey.TaskId }, failures.Select(n => n.TaskId));
             // The wrong key already fails when the container is made, outside the upload itself.
+            Assert.Contains("403", failures[2].Message);
             Assert.Equal(0, reports[2].OutputTransferDuration);
             Assert.Contains("403", File.ReadAllText(storage + "errormessage.txt"));
         }
