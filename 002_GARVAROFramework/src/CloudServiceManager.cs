@@ -139,7 +139,6 @@ namespace GARVARO.Framework
         /// </summary>
         public string RetrieveOsVersions()
         {
-            string results = null;
             OperatingSystemList osList = null;
             string Results = string.Empty;
 
@@ -228,7 +227,7 @@ namespace GARVARO.Framework
             else
             {
                 // Without a certificate the method returns null, never an empty string.
-                return results;
+                return null;
             }
 
             return Results;

@@ -26,8 +26,6 @@ namespace GARVARO.Framework
 
         public void Execute()
         {
-            CalculatePiTaskMessage testPi = new CalculatePiTaskMessage();
-
             List<string> operationTrackingIds = new List<string>();
             foreach (HostedService hostedService in this.HostedServices)
             {
@@ -36,12 +34,11 @@ namespace GARVARO.Framework
             }
 
             //Waiting until all operations are ready
-            bool allOperationsCompleted = true;
-            // The flag is true while work is still pending; the loop spins with no delay until
-            // every tracked operation reports Completed.
-            while (allOperationsCompleted)
+            bool operationsPending = true;
+            // The loop spins with no delay until every tracked operation reports Completed.
+            while (operationsPending)
             {
-                allOperationsCompleted = false;
+                operationsPending = false;
                 foreach (string trackingId in operationTrackingIds)
                 {
                     ManagementContext.LockOperations();
@@ -57,7 +54,7 @@ namespace GARVARO.Framework
                         {
                             //wait until all operations are completed
                             if (!operationContexts.Single().Completed)
-                                allOperationsCompleted = true;
+                                operationsPending = true;
                         }
                     }
                     finally

@@ -22,11 +22,9 @@ namespace GARVARO.Framework
 
         public void Execute()
         {
-            // These three queue names match RegistrationQueueName, NotificationQueueName and
-            // ReportQueueName in ManagementContext, so a rename must be made in both places.
-            CloudServiceManager.SetupQueue("registration");
-            CloudServiceManager.SetupQueue("notification");
-            CloudServiceManager.SetupQueue("report");
+            CloudServiceManager.SetupQueue(ManagementContext.RegistrationQueueName);
+            CloudServiceManager.SetupQueue(ManagementContext.NotificationQueueName);
+            CloudServiceManager.SetupQueue(ManagementContext.ReportQueueName);
 
             // Upload all package sizes to Blob Storage
             string packageFileNameExtraSmall = ManagementContext.PackageFileName.Replace(".cspkg", "ExtraSmall.cspkg");
@@ -49,24 +47,21 @@ namespace GARVARO.Framework
             CloudServiceManager.UploadPackageToBlobFromFile(new Uri(ManagementContext.BlobEndpointUri), ManagementContext.StorageAccountName, ManagementContext.AccessKey, Path.Combine(packageFileFolder, packageFileNameLarge), ManagementContext.PackageContainerName, packageFileNameLarge, true);
             CloudServiceManager.UploadPackageToBlobFromFile(new Uri(ManagementContext.BlobEndpointUri), ManagementContext.StorageAccountName, ManagementContext.AccessKey, Path.Combine(packageFileFolder, packageFileNameExtraLarge), ManagementContext.PackageContainerName, packageFileNameExtraLarge, true);            
 
-            // Despite the name, this list holds hosted service names, which the certificate loop
-            // below reads back.
-            List<string> operationTrackingIds = new List<string>();
+            List<string> hostedServiceNames = new List<string>();
             foreach (Location location in this.Locations)
             {
                 // A region with no hosted service created still gets a queue named after the
                 // returned value, so creation must succeed before this line is useful.
                 string hostedServiceName = ScenarioManager.CreateHostedServiceByRegionName(location.Name);
-                operationTrackingIds.Add(hostedServiceName);
+                hostedServiceNames.Add(hostedServiceName);
 
                 // Setup the queue on each deployment location
                 CloudServiceManager.SetupQueue(hostedServiceName);
             }
 
             // Add certificates to each hosted service
-            foreach (string deployment in operationTrackingIds)
+            foreach (string hostedServiceName in hostedServiceNames)
             {
-                string hostedServiceName = deployment;
                 // Certificates are added only after every service exists, in the same order as
                 // Locations.
                 ScenarioManager.AddCertificateToService(hostedServiceName);
