@@ -154,7 +154,6 @@ namespace GARVARO.Workers.PiCalculator
                 // Get the size of the output file
                 FileInfo fileInfo = new FileInfo(outputFile + "f");
                 long fileSize = fileInfo.Length;
-                LocalResource tpiOut = RoleEnvironment.GetLocalResource("TPIOutputStorage");
 
                 Trace.WriteLine("Storing output to " + outputFile + "f", "Notifications");
                 var outputTransferDuration = this.StoreOutputPayload(workerTaskMessage, outputFile + "f");
@@ -178,7 +177,7 @@ namespace GARVARO.Workers.PiCalculator
             CloudQueueClient queueStorage = storageAccount.CreateCloudQueueClient();
 
             // Retrieve a reference to a queue.
-            CloudQueue notificationQueue = queueStorage.GetQueueReference("notification");
+            CloudQueue notificationQueue = queueStorage.GetQueueReference(ManagementContext.NotificationQueueName);
             WorkerNotificationMessage notifyMessage = new WorkerNotificationMessage() { DeploymentId = RoleEnvironment.DeploymentId, TaskId = workerTaskMessage.TaskId, Message = "Executing task " + workerTaskMessage.TaskId, Type = "Normal" };
 
             // Requeue the message.
@@ -198,7 +197,7 @@ namespace GARVARO.Workers.PiCalculator
             CloudQueueClient queueStorage = storageAccount.CreateCloudQueueClient();
 
             // Retrieve a reference to a queue.
-            CloudQueue notificationQueue = queueStorage.GetQueueReference("notification");
+            CloudQueue notificationQueue = queueStorage.GetQueueReference(ManagementContext.NotificationQueueName);
             WorkerNotificationMessage notifyMessage = new WorkerNotificationMessage() { DeploymentId = RoleEnvironment.DeploymentId, TaskId = taskId, Message = message, Type = "Notification" };
 
             // Requeue the message.
@@ -221,7 +220,7 @@ namespace GARVARO.Workers.PiCalculator
             CloudQueueClient queueStorage = storageAccount.CreateCloudQueueClient();
 
             // Retrieve a reference to a queue.
-            CloudQueue reportQueue = queueStorage.GetQueueReference("report");
+            CloudQueue reportQueue = queueStorage.GetQueueReference(ManagementContext.ReportQueueName);
 
             WorkerTaskReportMessage reportMessage = new WorkerTaskReportMessage()
             {
@@ -254,7 +253,7 @@ namespace GARVARO.Workers.PiCalculator
             CloudQueueClient queueStorage = storageAccount.CreateCloudQueueClient();
 
             // Retrieve a reference to a queue.
-            CloudQueue notificationQueue = queueStorage.GetQueueReference("notification");
+            CloudQueue notificationQueue = queueStorage.GetQueueReference(ManagementContext.NotificationQueueName);
             WorkerNotificationMessage notifyMessage = new WorkerNotificationMessage() { DeploymentId = RoleEnvironment.DeploymentId, TaskId = taskId, Message = errorMessage, Type = "Failure" };
 
             // Requeue the message.
@@ -348,7 +347,7 @@ namespace GARVARO.Workers.PiCalculator
             var roleRoot = System.Environment.GetEnvironmentVariable("RoleRoot");
             var tpiOut = RoleEnvironment.GetLocalResource("TPIOutputStorage");
 
-            var tpiOutputExe = Path.Combine(Environment.GetEnvironmentVariable("RoleRoot"), "tpi.exe");
+            var tpiExe = Path.Combine(roleRoot, "tpi.exe");
 
             // The task id becomes the output file name, so it must not contain separators or quotes
             if (taskId == null || taskId.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
@@ -369,7 +368,7 @@ namespace GARVARO.Workers.PiCalculator
             // Initialize process
             ProcessStartInfo startInfo = new ProcessStartInfo();
 
-            startInfo.FileName = tpiOutputExe;
+            startInfo.FileName = tpiExe;
             startInfo.Arguments = "-o \"" + outputFile + "\" " + noMillionDigits.ToString() + "M";
             startInfo.CreateNoWindow = false;
             startInfo.ErrorDialog = false;
@@ -417,7 +416,7 @@ namespace GARVARO.Workers.PiCalculator
             CloudQueueClient queueStorage = storageAccount.CreateCloudQueueClient();
 
             // Retrieve a reference to a queue.
-            CloudQueue registrationQueue = queueStorage.GetQueueReference("registration");
+            CloudQueue registrationQueue = queueStorage.GetQueueReference(ManagementContext.RegistrationQueueName);
             Trace.WriteLine("Queue instantiated", "Notifications");
 
             // Send notice back to WebRole
