@@ -27,8 +27,6 @@ namespace GARVARO.SilverlightClient.PlatformServices
 
         private UserProfile UserProfileField;
 
-        private System.ComponentModel.PropertyChangedEventHandler PropertyChanged1;
-
         [DataMemberAttribute()]
         public Microsoft.Maps.MapControl.Credentials Credentials
         {
@@ -97,37 +95,11 @@ namespace GARVARO.SilverlightClient.PlatformServices
             }
         }
 
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChanged1;
-                System.ComponentModel.PropertyChangedEventHandler handler2;
-                do
-                {
-                    handler2 = handler;
-                    System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.PropertyChanged1, handler3, handler2);
-                }
-                while ((object)handler != (object)handler2);
-            }
-            remove
-            {
-                System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChanged1;
-                System.ComponentModel.PropertyChangedEventHandler handler2;
-                do
-                {
-                    handler2 = handler;
-                    System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.PropertyChanged1, handler3, handler2);
-                }
-                while ((object)handler != (object)handler2);
-            }
-        }
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         protected void RaisePropertyChanged(string propertyName)
         {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged1;
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
             if ((propertyChanged != null))
             {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
@@ -141,8 +113,6 @@ namespace GARVARO.SilverlightClient.PlatformServices
     public class ExecutionOptions : Object, INotifyPropertyChanged
     {
         private Boolean SuppressFaultsField;
-
-        private System.ComponentModel.PropertyChangedEventHandler PropertyChanged1;
 
         [DataMemberAttribute()]
         public Boolean SuppressFaults
@@ -161,37 +131,11 @@ namespace GARVARO.SilverlightClient.PlatformServices
             }
         }
 
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChanged1;
-                System.ComponentModel.PropertyChangedEventHandler handler2;
-                do
-                {
-                    handler2 = handler;
-                    System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.PropertyChanged1, handler3, handler2);
-                }
-                while ((object)handler != (object)handler2);
-            }
-            remove
-            {
-                System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChanged1;
-                System.ComponentModel.PropertyChangedEventHandler handler2;
-                do
-                {
-                    handler2 = handler;
-                    System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.PropertyChanged1, handler3, handler2);
-                }
-                while ((object)handler != (object)handler2);
-            }
-        }
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         protected void RaisePropertyChanged(string propertyName)
         {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged1;
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
             if ((propertyChanged != null))
             {
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
